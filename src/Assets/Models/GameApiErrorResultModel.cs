@@ -1,0 +1,7 @@
+namespace Assets.Models
+{
+    public class GameApiErrorResultModel
+    {
+        public string Message { get; set; }
+    }
+}
