@@ -4,7 +4,7 @@ using Assets.Scripts.App.InGame.Player.Events;
 using Assets.Scripts.Services;
 using System;
 using UnityEngine;
-using static Assets.Scripts.App.InGame.Player.Events.PlayerBulletActionsEvent;
+using Assets.Scripts.App.InGame.Player.Events.PlayerBulletActionsEvent;
 
 public class FireScript : MonoBehaviour
 {

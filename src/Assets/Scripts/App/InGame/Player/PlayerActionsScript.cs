@@ -314,7 +314,7 @@ namespace Assets.Scripts.App.InGame.Player
                         {
                             if (this.SyncGameObjects.GetValueOrDefault(message.AffectedId).GameObject.TryGetComponent(out Enemy enemyScript) && this.MainCharacter.Id != message.AffectingId)
                             {
-                                enemyScript.TakeDamage();
+                                enemyScript.TakeDamage(false);
                             }
                             if (this.MainCharacter.Id == message.AffectedId)
                             {

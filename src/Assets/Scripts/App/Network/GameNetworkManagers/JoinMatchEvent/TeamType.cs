@@ -1,0 +1,8 @@
+namespace Assets.Scripts.App.Network.GameNetworkManagers.JoinMatchEvent
+{
+    public enum TeamType
+    {
+        Team1,
+        Team2
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Core.GeneralModels
+{
+    public enum GameObjectType
+    {
+        Character
+    }
+}
