@@ -10,14 +10,16 @@ namespace Assets.Script.Core.GeneralModels
         public static int UserId { get; set; }
         public static string LanguageId { get; set; }
         public static int MatchId { get; set; }
-        public static Queue<string> ErrorMessageQueue { get; set; }
+        public static Queue<string> ErrorMessageQueue { get; set; } = new Queue<string>();
         public static List<TeamModel> Teams { get; set; }
         public static TeamType Team { get; set; }
         public static Guid MainCharacterId { get; set; }
         public static int SpawnPointIndex { get; set; }
+        // The game API's host and port; the start and the tests point it at this machine.
+        public static string ApiAddress { get; set; } = "203.0.113.10";
         public static string GenerateEndpoint(string endpoint)
         {
-            return $"http://203.0.113.10/{endpoint}";
+            return $"http://{ApiAddress}/{endpoint}";
         }
     }
 }
