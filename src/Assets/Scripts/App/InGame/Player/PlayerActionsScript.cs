@@ -64,6 +64,7 @@ namespace Assets.Scripts.App.InGame.Player
         {
             _matchSocketService = _networkManagerForGame._matchSocketService;
             SetupPrefabs();
+            ScoreBoardScript.UpdateTexts(GameApiContext.Teams.OrderBy(a => a.TeamType).SelectMany(a => a.Users).Select(a => a.Username).ToList());
             SetupMainCharacter();
             SetupUdpListeners();
             SetupSignalRListeners();
@@ -75,7 +76,7 @@ namespace Assets.Scripts.App.InGame.Player
         }
         public void Update()
         {
-            if(MainThreadActions.Any())
+            while(MainThreadActions.Any())
             {
                 MainThreadActions.Dequeue()();
             }    
