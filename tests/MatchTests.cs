@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.App.InGame.Player;
 using Assets.Scripts.App.InGame.Player.Events.EnemyEvents;
 using Assets.Scripts.App.InGame.Player.Events.PlayerBulletActionsEvent;
 using Assets.Scripts.Core.Helpers;
@@ -11,32 +12,21 @@ using Xunit;
 namespace Tests
 {
     // Jobs 3 to 12, through the start's scene against the server stand-in; the test plays Ayse.
-    public class MatchTests : IDisposable
+    public class MatchTests
     {
-        readonly List<Match> matches = new List<Match>();
-
-        public void Dispose() => matches.ForEach(m => m.Dispose());
-
-        Match NewMatch(int winKills = 5)
-        {
-            var match = new Match(winKills);
-            matches.Add(match);
-            return match;
-        }
-
         static void Wait(double seconds) => Match.RunUntil(() => false, seconds);
 
-        static IEnumerable<Vector3> SpawnPoints(UnityEngine.Object scene, int skip) => ((Assets.Scripts.App.InGame.Player.PlayerActionsScript)scene).SpawnPoints.Skip(skip).Take(5).Select(p => p.transform.position);
+        static IEnumerable<Vector3> Team1Points(PlayerActionsScript scene) => scene.SpawnPoints.Take(5).Select(p => p.transform.position);
 
         [Fact]
         public void CharacterSpawnsHiddenAtItsTeamAndBeginMatchShowsIt()
         {
-            var match = NewMatch();
+            using var match = new Match();
             var scene = match.Join();
             var character = scene.MainCharacter.GameObject;
             Assert.Equal(Match.Ali, scene.MainCharacter.Id);
             Assert.False(character.activeSelf);
-            Assert.Contains(character.transform.position, SpawnPoints(scene, 0));
+            Assert.Contains(character.transform.position, Team1Points(scene));
             Assert.True(scene.ScreenManagerScript.MatchBeforeScreen.activeSelf);
 
             match.Begin();
@@ -46,7 +36,7 @@ namespace Tests
         [Fact]
         public void OtherPlayersMovementSpawnsAndMovesAnEnemyAndOursReachesThem()
         {
-            var match = NewMatch();
+            using var match = new Match();
             var scene = match.Join();
 
             var enemy = match.OtherMoves(new Vector3(0, 0, 10));
@@ -64,7 +54,7 @@ namespace Tests
         [Fact]
         public void AClickFiresOneBulletASecondAndTellsTheOtherPlayer()
         {
-            var match = NewMatch();
+            using var match = new Match();
             match.Join();
             match.Begin();
             Wait(1.1);
@@ -81,7 +71,7 @@ namespace Tests
         [Fact]
         public void OtherPlayersShotFlashesTheirLightAndPlaysTheirSound()
         {
-            var match = NewMatch();
+            using var match = new Match();
             match.Join();
             var enemy = match.OtherMoves(new Vector3(0, 0, 10));
             Wait(0.8);
@@ -97,7 +87,7 @@ namespace Tests
         [Fact]
         public void BulletsHitTheEnemyEveryFifthHitKillsAndWallsStopThem()
         {
-            var match = NewMatch();
+            using var match = new Match();
             var scene = match.Join();
             match.Begin();
             var enemy = match.OtherMoves(new Vector3(0, 0, 10));
@@ -125,7 +115,7 @@ namespace Tests
         [Fact]
         public void FiveHitsKillUsAndWeRespawnAtOurTeamAfterFiveSeconds()
         {
-            var match = NewMatch();
+            using var match = new Match();
             var scene = match.Join();
             match.Begin();
             var character = scene.MainCharacter.GameObject;
@@ -144,13 +134,13 @@ namespace Tests
             Assert.False(character.activeSelf);
             Assert.True(Match.RunUntil(() => character.activeSelf, 3));
             Assert.False(scene.ScreenManagerScript.DeadScreen.activeSelf);
-            Assert.Contains(character.transform.position, SpawnPoints(scene, 0));
+            Assert.Contains(character.transform.position, Team1Points(scene));
         }
 
         [Fact]
         public void AKillCountsOnTheScoreboardAndKeepsTheKilledHidden()
         {
-            var match = NewMatch();
+            using var match = new Match();
             var scene = match.Join();
             var enemy = match.OtherMoves(new Vector3(0, 0, 10));
             Assert.True(Match.RunUntil(() => enemy.activeSelf));
@@ -172,7 +162,7 @@ namespace Tests
         [Fact]
         public void MatchEndShowsTheWinnerHidesUsAndStopsSending()
         {
-            var match = NewMatch(winKills: 1);
+            using var match = new Match(winKills: 1);
             var scene = match.Join();
             match.Begin();
 
