@@ -65,8 +65,9 @@ namespace Tests
             otherHub.On<InMatchHitEvent>("Hit", e => OtherHeard.Enqueue($"Hit {e.AffectedId}"));
             otherHub.On<InMatchKillEvent>("Kill", e => OtherHeard.Enqueue($"Kill {e.AffectedId}"));
             Task.Run(() => otherHub.StartAsync()).Wait();
-            // Once our movement reaches the other player, the server stand-in knows us both.
-            Assert.True(RunUntil(() => Scene.MainCharacter != null && !OtherGot.IsEmpty));
+            // Once our movement reaches the other player, the server stand-in knows us both; hub
+            // events reach us once our connection is up.
+            Assert.True(RunUntil(() => Scene.MainCharacter != null && !OtherGot.IsEmpty && Scene._hubManagerForGame.HubConnection.State == HubConnectionState.Connected));
             return Scene;
         }
 
