@@ -167,7 +167,6 @@ namespace Tests
             withPlaceholder.value = -1;
             sample.OnButtonClick();
             Assert.Equal("Error: Please make a selection", text.text);
-            Engine.Quit();
         }
     }
 }
