@@ -22,10 +22,10 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool prefab, destroyed;
 
-        public GameObject(string name = "New Game Object", params Type[] components)
+        public GameObject(string name = "New Game Object", params Type[] componentTypes)
         {
             this.name = name;
-            transform = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
+            transform = componentTypes.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
             transform.gameObject = this;
             Engine.objects.Add(this);
         }
