@@ -182,7 +182,7 @@ namespace UnityEngine
                     var inside = d.y >= 0 && d.y <= controller.height && new Vector3(d.x, 0, d.z).magnitude <= controller.radius;
                     if (!inside)
                         body.contacts.Remove(controller);
-                    else if (body.contacts.Add(controller) && !body.gameObject.destroyed)
+                    else if (body.contacts.Add(controller))
                         body.gameObject.SendMessage("OnCollisionEnter", new Collision(controller.gameObject));
                 }
             }
