@@ -10,7 +10,7 @@ namespace Example
 {
     // The start: fills the match context as the lobby would, builds the match scene and runs about
     // sixty frames a second until standard input ends.
-    // Usage: Example <API host:port> <access token> <match file>
+    // Usage: Example <API base address, e.g. http://127.0.0.1:5000> <access token> <match file>
     // Each line typed sets the input held from then on: keys and buttons by name (LeftShift, R,
     // Tab, Jump, Mouse0 for the left button) and axes with a value (Vertical 1, Horizontal -1,
     // Mouse X 45, Mouse Y -10), comma-separated; an empty line lets go.

@@ -9,8 +9,8 @@ public class PlayerMovementScript : MonoBehaviour
 {
     public Camera playerCamera;
 
-    public float walkSpeed = 3f;
-    public float runSpeed = 7f;
+    public float walkSpeed = 6f;
+    public float runSpeed = 12f;
     public float jumpPower = 3f;
     public float gravity = 15f;
 
@@ -29,6 +29,9 @@ public class PlayerMovementScript : MonoBehaviour
 
     private bool canMove = true;
 
+    // The speeds set at start, put back after crouching
+    private float defaultWalkSpeed, defaultRunSpeed;
+
     // Getting a reference to the attached CharacterController
     private CharacterController characterController;
 
@@ -40,6 +43,8 @@ public class PlayerMovementScript : MonoBehaviour
         characterController.center = new Vector3(0f, 0.9f, 0f);
         characterController.radius = 0.45f;
         characterController.stepOffset = 0.5f;
+        defaultWalkSpeed = walkSpeed;
+        defaultRunSpeed = runSpeed;
 
         // Locking a players cursor inside of the game
         // view, and making it so the default mouse cursor
@@ -91,9 +96,7 @@ public class PlayerMovementScript : MonoBehaviour
         if (Input.GetKey(KeyCode.R) && canMove)
         {
             characterController.height = crouchHeight;
-            // Both branches overwrite walkSpeed and runSpeed every frame. Inspector values
-            // therefore only affect the first frame, and after that the speeds are 6/12 or
-            // crouchSpeed.
+            // Crouching slows both speeds to crouchSpeed; standing puts back the ones set at start.
             walkSpeed = crouchSpeed;
             runSpeed = crouchSpeed;
 
@@ -104,8 +107,8 @@ public class PlayerMovementScript : MonoBehaviour
         else
         {
             characterController.height = defaultHeight;
-            walkSpeed = 6f;
-            runSpeed = 12f;
+            walkSpeed = defaultWalkSpeed;
+            runSpeed = defaultRunSpeed;
 
             character.transform.localScale = new Vector3(defaultScale, defaultScale, defaultScale);
         }

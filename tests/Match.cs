@@ -41,7 +41,7 @@ namespace Tests
 
         public Match(int winKills = 5)
         {
-            GameApiContext.ApiAddress = $"127.0.0.1:{HttpPort}";
+            GameApiContext.ApiAddress = $"http://127.0.0.1:{HttpPort}";
             server = GameServer.Server.Build(new[] { "--urls", $"http://127.0.0.1:{HttpPort}", "--UdpPort", "0", "--WinKills", $"{winKills}" });
             // Off the loop's thread: nothing that waits here comes back to the frame loop.
             Task.Run(() => server.StartAsync()).Wait();

@@ -45,8 +45,13 @@ namespace Tests
             Assert.False(enemy.GetComponent<FireScript>().Enabled);
             Assert.False(enemy.GetComponentInChildren<Camera>().enabled);
             Assert.True(Match.RunUntil(() => enemy.activeSelf));
+            for (var i = 0; i < 50; i++)
+                match.OtherMoves(new Vector3(0, 0, 10));
             Assert.Same(enemy, match.OtherMoves(new Vector3(1, 0, 12), false));
-            Assert.True(Match.RunUntil(() => !enemy.activeSelf));
+            // What each message queued runs by the next frame, not one action a frame.
+            Engine.Frame(1 / 60f);
+            Engine.Frame(1 / 60f);
+            Assert.False(enemy.activeSelf);
 
             Assert.True(Match.RunUntil(() => match.OtherGot.Any(m => m.MethodName == "PlayerMovement" && (Guid)m.Data["ObjectId"] == Match.Ali)));
         }

@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using Assets.Script.Core.GeneralModels;
 using Assets.Scripts.App.InGame.Player.Events.PlayerActionsEvents;
 using Assets.Scripts.App.InGame.Player.Events.PlayerBulletActionsEvent;
@@ -15,18 +18,34 @@ namespace Tests
         [Fact]
         public void SocketConfigurationComesBackOrTheApiMessageIsQueued()
         {
-            using var match = new Match();
-            GameApiContext.AccessToken = "token";
-            GameApiContext.LanguageId = "tr";
+            using (var match = new Match())
+            {
+                GameApiContext.AccessToken = "token";
+                GameApiContext.LanguageId = "tr";
 
-            var configuration = Match.Configuration();
-            Assert.Equal("127.0.0.1", configuration.IpAddress);
-            Assert.True(configuration.Port > 0);
+                var configuration = Match.Configuration();
+                Assert.Equal("127.0.0.1", configuration.IpAddress);
+                Assert.True(configuration.Port > 0);
 
-            GameApiContext.AccessToken = null;
-            GameApiContext.ErrorMessageQueue.Clear();
+                GameApiContext.AccessToken = null;
+                GameApiContext.ErrorMessageQueue.Clear();
+                Assert.Null(Match.Configuration());
+                Assert.Equal("A Bearer token is required.", GameApiContext.ErrorMessageQueue.Dequeue());
+            }
+
+            // An error page that isn't JSON, as a proxy in front of the API answers: null, nothing queued.
+            using var proxy = new HttpListener();
+            proxy.Prefixes.Add(GameApiContext.GenerateEndpoint(""));
+            proxy.Start();
+            _ = Task.Run(async () =>
+            {
+                var context = await proxy.GetContextAsync();
+                context.Response.StatusCode = 502;
+                await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes("<html>Bad Gateway</html>"));
+                context.Response.Close();
+            });
             Assert.Null(Match.Configuration());
-            Assert.Equal("A Bearer token is required.", GameApiContext.ErrorMessageQueue.Dequeue());
+            Assert.Empty(GameApiContext.ErrorMessageQueue);
         }
 
         [Fact]
@@ -57,6 +76,7 @@ namespace Tests
             Assert.Equal(bullet, sent.Data.ToObject<CreateBulletEvent>().ObjectId);
 
             var mover = Guid.NewGuid();
+            match.OtherSend("PlayerMovement", null);
             match.OtherSend("PlayerMovement", new PlayerMovementEvent { ObjectId = mover });
             Assert.True(Match.RunUntil(() => received != null));
             Assert.Equal(mover, received.ObjectId);

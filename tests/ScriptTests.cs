@@ -37,6 +37,7 @@ namespace Tests
             movement.character = player;
             movement.playerCamera = new GameObject("Camera").AddComponent<Camera>();
             movement.playerCamera.transform.SetParent(player.transform);
+            movement.walkSpeed = 4f; // as set in the inspector
             Run(2);
 
             Hold(vertical: 1);
@@ -44,7 +45,7 @@ namespace Tests
             var walked = player.transform.position.z;
             Hold("LeftShift", 1);
             Run(30);
-            Assert.True(walked > 2.5f);
+            Assert.InRange(walked, 1.9f, 2.1f);
             Assert.True(player.transform.position.z - walked > 1.8f * walked);
 
             Hold("R");
@@ -59,6 +60,10 @@ namespace Tests
             Run(60);
             Assert.True(player.transform.position.y == 0 && controller.isGrounded);
             Assert.Equal(1.45f, player.transform.localScale.y);
+            var landed = player.transform.position.z;
+            Hold(vertical: 1);
+            Run(30);
+            Assert.Equal(walked, player.transform.position.z - landed, 0.01f);
         }
 
         [Fact]

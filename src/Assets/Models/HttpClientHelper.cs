@@ -22,7 +22,14 @@ namespace Assets.Models
             }
             else
             {
-                var errorModel = JsonConvert.DeserializeObject<GameApiErrorResultModel>(responseContent);
+                GameApiErrorResultModel errorModel = null;
+                try
+                {
+                    errorModel = JsonConvert.DeserializeObject<GameApiErrorResultModel>(responseContent);
+                }
+                catch (JsonException)
+                {
+                }
                 if (errorModel.HasValue())
                 {
                     GameApiContext.ErrorMessageQueue.Enqueue(errorModel.Message);
@@ -41,7 +48,14 @@ namespace Assets.Models
             }
             else
             {
-                var errorModel = JsonConvert.DeserializeObject<GameApiErrorResultModel>(responseContent);
+                GameApiErrorResultModel errorModel = null;
+                try
+                {
+                    errorModel = JsonConvert.DeserializeObject<GameApiErrorResultModel>(responseContent);
+                }
+                catch (JsonException)
+                {
+                }
                 if (errorModel.HasValue())
                 {
                     GameApiContext.ErrorMessageQueue.Enqueue(errorModel.Message);

@@ -32,9 +32,9 @@ namespace Assets.Scripts.Services
             if (!UdpClient.Client.Connected)
             {
                 var matchService = new MatchService();
-                var socketConfigurations = await matchService.GetSocketConfigurations();
                 try
                 {
+                    var socketConfigurations = await matchService.GetSocketConfigurations();
                     UdpClient.Connect(IPAddress.Parse(socketConfigurations.IpAddress), socketConfigurations.Port);
 
                     _ = Receive();
@@ -87,14 +87,27 @@ namespace Assets.Scripts.Services
         {
             while (UdpClient.Client.Connected)
             {
-                var response = await UdpClient.ReceiveAsync();
-                var sessionModel = JsonConvert.DeserializeObject<SocketLiveModel<JObject>>(Encoding.UTF8.GetString(response.Buffer, 0, response.Buffer.Length));
-                if (sessionModel.HasValue() && sessionModel.MethodName != null
-                    && Actions.TryGetValue(sessionModel.MethodName, out var action))
+                try
                 {
-                    var dataType = action.GetType().GetGenericArguments()[0];
-                    var data = sessionModel.Data.ToObject(dataType);
-                    Events.Enqueue(() => action.DynamicInvoke(data));
+                    var response = await UdpClient.ReceiveAsync();
+                    var sessionModel = JsonConvert.DeserializeObject<SocketLiveModel<JObject>>(Encoding.UTF8.GetString(response.Buffer, 0, response.Buffer.Length));
+                    if (sessionModel.HasValue() && sessionModel.MethodName != null
+                        && Actions.TryGetValue(sessionModel.MethodName, out var action))
+                    {
+                        var dataType = action.GetType().GetGenericArguments()[0];
+                        var data = sessionModel.Data.ToObject(dataType);
+                        Events.Enqueue(() => action.DynamicInvoke(data));
+                    }
+                }
+                catch (SocketException) when (UdpClient.Client != null)
+                {
+                    // A reset, not Close, marks the socket disconnected for good: a new one connects as at the start.
+                    UdpClient.Close();
+                    UdpClient = new UdpClient();
+                    _ = ConnectionStart();
+                }
+                catch (Exception)
+                {
                 }
             }
         }

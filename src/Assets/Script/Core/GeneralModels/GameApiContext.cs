@@ -15,11 +15,11 @@ namespace Assets.Script.Core.GeneralModels
         public static TeamType Team { get; set; }
         public static Guid MainCharacterId { get; set; }
         public static int SpawnPointIndex { get; set; }
-        // The game API's host and port; the start and the tests point it at this machine.
-        public static string ApiAddress { get; set; } = "203.0.113.10";
+        // The game API's base address, over https; the start and the tests point it at the stand-in here.
+        public static string ApiAddress { get; set; } = "https://203.0.113.10";
         public static string GenerateEndpoint(string endpoint)
         {
-            return $"http://{ApiAddress}/{endpoint}";
+            return $"{ApiAddress}/{endpoint}";
         }
     }
 }

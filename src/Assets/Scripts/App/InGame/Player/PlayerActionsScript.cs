@@ -9,6 +9,7 @@ using Assets.Scripts.Core.Helpers;
 using Assets.Scripts.Services;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Collections;
 using System.Linq;
 using System.Threading.Tasks;
@@ -26,7 +27,7 @@ namespace Assets.Scripts.App.InGame.Player
         public HubManagerForGame _hubManagerForGame;
         public MatchSocketService _matchSocketService { get; set; }
         public Dictionary<Guid, ObjectForSocketModel> SyncGameObjects { get; set; } = new Dictionary<Guid, ObjectForSocketModel>();
-        private Queue<Action> MainThreadActions { get; set; } = new Queue<Action>();
+        private ConcurrentQueue<Action> MainThreadActions { get; set; } = new ConcurrentQueue<Action>();
         public List<GameObject> SpawnPoints;
         public GameObject CharacterPrefab;
         public ObjectForSocketModel MainCharacter { get; set; }
@@ -76,9 +77,9 @@ namespace Assets.Scripts.App.InGame.Player
         }
         public void Update()
         {
-            while(MainThreadActions.Any())
+            while(MainThreadActions.TryDequeue(out var action))
             {
-                MainThreadActions.Dequeue()();
+                action();
             }    
         }
         void SetupUdpListeners()
