@@ -36,7 +36,7 @@ namespace Example
             var networkManager = network.AddComponent<NetworkManagerForGame>();
             var hubManager = network.AddComponent<HubManagerForGame>();
 
-            // Each team's points lie on the forward axis, the teams 20 apart, facing each other.
+            // Each team's points lie on the forward axis, the teams 20 apart; every character spawns facing forward.
             var spawnPoints = Enumerable.Range(0, 10).Select(i => new GameObject($"SpawnPoint{i}")).ToList();
             for (var i = 0; i < 10; i++)
                 spawnPoints[i].transform.position = new Vector3(0, 0, i < 5 ? -10 - i : 5 + i);
