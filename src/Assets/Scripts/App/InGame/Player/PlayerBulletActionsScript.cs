@@ -22,15 +22,15 @@ namespace Assets.Scripts.App.InGame.Player
         }
         void SetupListeners()
         {
-            this._matchSocketService.On<CreateBulletEvent>("CreateBullet", (createRocketMessage) =>
+            this._matchSocketService.On<CreateBulletEvent>("CreateBullet", (createBulletMessage) =>
             {
                 try
                 {
-                    if (createRocketMessage.CharacterId != _playersActionsScript.MainCharacter.Id)
+                    if (createBulletMessage.CharacterId != _playersActionsScript.MainCharacter.Id)
                     {
 
                         var shooter = _playersActionsScript.SyncGameObjects
-                            .GetValueOrDefault(createRocketMessage.CharacterId);
+                            .GetValueOrDefault(createBulletMessage.CharacterId);
 
                         if (shooter.HasValue())
                         {
