@@ -22,7 +22,7 @@ public class Bullet : MonoBehaviour
         }
         // A null Id compares unequal to the all-zero Guid, so a bullet with a null From still
         // passes this check.
-        if(MainCharacterId != new Guid("00000000-0000-0000-0000-000000000000") && (From != new Guid("00000000-0000-0000-0000-000000000000")) && collision.gameObject.tag == "Enemy")
+        if(MainCharacterId != Guid.Empty && (From != Guid.Empty) && collision.gameObject.tag == "Enemy")
         {
             var enemy = collision.gameObject.GetComponent<Enemy>();
             Destroy(gameObject, destroyAfterBounce);
