@@ -9,7 +9,7 @@ namespace Assets.Scripts.Services.MatchServices
     {
         public async Task<SocketConfigurationModel> GetSocketConfigurations()
         {
-            var request = HttpClientHelper.CreateRequest($"/Matches/Socket/Configurations", HttpMethod.Get);
+            var request = HttpClientHelper.CreateRequest("/Matches/Socket/Configurations", HttpMethod.Get);
             return await HttpClientHelper.SendRequest<SocketConfigurationModel>(request);
         }
     }

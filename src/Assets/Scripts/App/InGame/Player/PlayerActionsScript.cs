@@ -168,7 +168,6 @@ namespace Assets.Scripts.App.InGame.Player
                             enemy.EnemyId = message.ObjectId;
                             enemy.HubManagerForGame = _hubManagerForGame;
                             FireScript fireScript = spawnObject.GetComponent<FireScript>();
-                            var characterController = spawnObject.GetComponent<CharacterController>();
                             GameObject cameraObject = new GameObject("PlayerCamera");
                             Camera playerCamera = cameraObject.AddComponent<Camera>();
                             playerCamera.enabled = false;
