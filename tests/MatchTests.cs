@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 3 to 12, through the start's scene against the server stand-in; the test plays Ayse.
+    // Match play, through the start's scene against the server stand-in; the test plays Ayse.
     public class MatchTests
     {
         static void Wait(double seconds) => Match.RunUntil(() => false, seconds);

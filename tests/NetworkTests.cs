@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 1 and 2, against the server stand-in.
+    // The game API and the match socket, against the server stand-in.
     public class NetworkTests
     {
         [Fact]

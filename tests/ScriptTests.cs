@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs that need only the engine: each script as a scene would hold it.
+    // Scripts that need only the engine, each as a scene would hold it.
     public class ScriptTests : IDisposable
     {
         public void Dispose() => Engine.Quit();
