@@ -42,7 +42,7 @@ namespace Tests
         public Match(int winKills = 5)
         {
             GameApiContext.ApiAddress = $"http://127.0.0.1:{HttpPort}";
-            server = GameServer.Server.Build(new[] { "--urls", $"http://127.0.0.1:{HttpPort}", "--UdpPort", "0", "--WinKills", $"{winKills}" });
+            server = GameServer.Server.Build(new[] { "--urls", GameApiContext.ApiAddress, "--UdpPort", "0", "--WinKills", $"{winKills}" });
             // Off the loop's thread: nothing that waits here comes back to the frame loop.
             Task.Run(() => server.StartAsync()).Wait();
         }
@@ -61,7 +61,7 @@ namespace Tests
             Example.Scene.Join(GameApiContext.ApiAddress, Token(1), Path.Combine(AppContext.BaseDirectory, "match.json"));
             Scene = Example.Scene.Build();
             ConnectOther();
-            otherHub = new HubConnectionBuilder().WithUrl($"http://127.0.0.1:{HttpPort}/GameHub", o => o.AccessTokenProvider = () => Task.FromResult(Token(2))).Build();
+            otherHub = new HubConnectionBuilder().WithUrl(GameApiContext.GenerateEndpoint("GameHub"), o => o.AccessTokenProvider = () => Task.FromResult(Token(2))).Build();
             otherHub.On<InMatchHitEvent>("Hit", e => OtherHeard.Enqueue($"Hit {e.AffectedId}"));
             otherHub.On<InMatchKillEvent>("Kill", e => OtherHeard.Enqueue($"Kill {e.AffectedId}"));
             Task.Run(() => otherHub.StartAsync()).Wait();
